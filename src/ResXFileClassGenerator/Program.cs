@@ -41,7 +41,7 @@ namespace ResXFileClassGeneratorROS
                 if (!String.IsNullOrWhiteSpace(sourceFile) && String.IsNullOrWhiteSpace(targetFile))
                 {
                     String fileDir = Path.GetDirectoryName(sourceFile);
-                    targetFile = (String.IsNullOrWhiteSpace(fileDir) ? "" : fileDir + "\\") + Path.GetFileNameWithoutExtension(sourceFile) + ".cs";
+                    targetFile = (String.IsNullOrWhiteSpace(fileDir) ? "" : fileDir + Path.DirectorySeparatorChar) + Path.GetFileNameWithoutExtension(sourceFile) + ".cs";
                 }
 
                 if (!String.IsNullOrWhiteSpace(targetFile) && !File.Exists(targetFile))
