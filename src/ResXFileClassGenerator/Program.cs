@@ -88,7 +88,6 @@ namespace ResXFileClassGeneratorROS
                         {
                             Console.WriteLine("WARNING: Alternative source file " + (i - 1) + " '" + sourceFiles[i] + "' does not match the name constraints. Skip.");
                             sourceFiles[i] = null;
-                            parseError = false;
                             continue;
                         }
 
@@ -97,7 +96,6 @@ namespace ResXFileClassGeneratorROS
                         {
                             Console.WriteLine("WARNING: Alternative source file " + (i - 1) + " '" + sourceFiles[i] + "' does not define the IETF language tag. Skip.");
                             sourceFiles[i] = null;
-                            parseError = false;
                             continue;
                         }
 
@@ -105,7 +103,6 @@ namespace ResXFileClassGeneratorROS
                         {
                             Console.WriteLine("WARNING: Alternative source file " + (i - 1) + " '" + sourceFiles[i] + "' defines invalid IETF language tag '" + sourceFileIetfLanguageTag + "'. Skip.");
                             sourceFiles[i] = null;
-                            parseError = false;
                             continue;
                         }
 
@@ -115,11 +112,11 @@ namespace ResXFileClassGeneratorROS
                         {
                             Console.WriteLine("WARNING: Alternative source file " + (i - 1) + " '" + sourceFiles[i] + "' defines unknown IETF language tag '" + sourceFileIetfLanguageTag + "'. Skip.");
                             sourceFiles[i] = null;
-                            parseError = false;
                             continue;
                         }
 
-                        parseError &= Parse(sourceFiles[i], sourceFileIetfLanguageTag);
+                        if (File.Exists(sourceFiles[i]))
+                            parseError &= Parse(sourceFiles[i], sourceFileIetfLanguageTag);
                     }
 
                     if (!String.IsNullOrWhiteSpace(sourceFiles[i]) && !File.Exists(sourceFiles[i]))
@@ -171,6 +168,13 @@ namespace ResXFileClassGeneratorROS
                 Console.WriteLine(ex.StackTrace);
                 return false;
             }
+        }
+
+        /// <summary>Write <paramref name="value"/> as a C# string literal, escaping what would end or alter it.</summary>
+        static String Literal(Object value)
+        {
+            return "\"" + value.ToString().Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r", "\\r").Replace("\n", "\\n")
+                .Replace("\u0085", "\\u0085").Replace("\u2028", "\\u2028").Replace("\u2029", "\\u2029") + "\"";
         }
 
         static Boolean Generate(String targetNamespace, String targetClassName, String targetFile)
@@ -254,15 +258,15 @@ namespace ResXFileClassGeneratorROS
 
                                     sw.WriteLine("");
                                     sw.WriteLine("				if(\"" + languageIetfLanguageTag + "\" == fullCulture)");
-                                    sw.WriteLine("					return \"" + item.Value.GetLanguageValue(i).Value + "\";");
-                                    sw.WriteLine("				if(\"" + languageIetfLanguageTag + "\".StartsWith(baseCulture))");
-                                    sw.WriteLine("					return \"" + item.Value.GetLanguageValue(i).Value + "\";");
+                                    sw.WriteLine("					return " + Literal(item.Value.GetLanguageValue(i).Value) + ";");
+                                    sw.WriteLine("				if(baseCulture != \"\" && \"" + languageIetfLanguageTag + "\".StartsWith(baseCulture))");
+                                    sw.WriteLine("					return " + Literal(item.Value.GetLanguageValue(i).Value) + ";");
                                 }
-                                sw.WriteLine("				return \"" + defaultValue + "\";");
+                                sw.WriteLine("				return " + Literal(defaultValue) + ";");
                             }
                             else
                             {
-                                sw.WriteLine("				return \"" + defaultValue + "\";");
+                                sw.WriteLine("				return " + Literal(defaultValue) + ";");
                             }
                             sw.WriteLine("			}");
                             sw.WriteLine("		}");

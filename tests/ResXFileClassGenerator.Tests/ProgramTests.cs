@@ -80,7 +80,7 @@ namespace ResXFileClassGeneratorROS.Tests
         [Fact]
         public void GeneratesStringAndBitmapPropertiesIntoTheTarget()
         {
-            Resx("My.App.Strings.resx", Text("Hello", "Hello world"), Text("Bye", "Goodbye"),
+            Resx("My.App.Strings.resx", Text("Hello", "Hello world"), Text("Bye", "Goodbye"), Text("Path", "Say \"hi\" at C:\\dir\nnext"),
                 "<data name=\"Logo\" type=\"System.Drawing.Bitmap, System.Drawing\" mimetype=\"application/x-microsoft.net.object.bytearray.base64\"><value>" + Png + "</value></data>");
 
             Run("My.App.Strings.resx Out.cs");
@@ -88,6 +88,7 @@ namespace ResXFileClassGeneratorROS.Tests
             Type strings = Compile("Out.cs", "My.App.Strings");
             Assert.Equal("Hello world", Get(strings, "Hello"));
             Assert.Equal("Goodbye", Get(strings, "Bye"));
+            Assert.Equal("Say \"hi\" at C:\\dir\nnext", Get(strings, "Path"));
             Assert.Equal(new Size(3, 2), ((Bitmap)Get(strings, "Logo")).Size);
         }
 
@@ -104,6 +105,8 @@ namespace ResXFileClassGeneratorROS.Tests
             culture.SetValue(null, new CultureInfo("de-DE"));
             Assert.Equal("Hallo", Get(strings, "Hello"));
             culture.SetValue(null, new CultureInfo("en-US"));
+            Assert.Equal("Hello", Get(strings, "Hello"));
+            culture.SetValue(null, CultureInfo.InvariantCulture);
             Assert.Equal("Hello", Get(strings, "Hello"));
         }
 
@@ -128,18 +131,35 @@ namespace ResXFileClassGeneratorROS.Tests
         [Theory]
         [InlineData("Missing.App.Strings.resx Out.cs", "ERROR: Primary source file 'Missing.App.Strings.resx' does not exist.")]
         [InlineData("Strings.resx Out.cs", "ERROR: Primary source file 'Strings.resx' does not define namespace and class name. Skip.")]
-        [InlineData("My.App.Strings.resx,Other.App.Strings.de.resx Out.cs", "WARNING: Alternative source file 0 'Other.App.Strings.de.resx' does not match the name constraints. Skip.")]
-        [InlineData("My.App.Strings.resx,My.App.Strings.qq.resx Out.cs", "WARNING: Alternative source file 0 'My.App.Strings.qq.resx' defines unknown IETF language tag 'qq'. Skip.")]
-        public void RejectedSourceFilesGenerateNoClass(String arguments, String message)
+        public void RejectedPrimaryFileGeneratesNoClass(String arguments, String message)
         {
-            foreach (String fileName in new[] { "Strings.resx", "My.App.Strings.resx", "Other.App.Strings.de.resx", "My.App.Strings.qq.resx" })
-                Resx(fileName, Text("Hello", "Hello"));
+            Resx("Strings.resx", Text("Hello", "Hello"));
 
             String output = Run(arguments);
 
             Assert.Contains(message, output);
             Assert.Contains("USAGE:", output);
             Assert.DoesNotContain("class", Generated("Out.cs"));
+        }
+
+        [Theory]
+        [InlineData("Other.App.Strings.de.resx", "does not match the name constraints. Skip.")]
+        [InlineData("My.App.Strings..resx", "does not define the IETF language tag. Skip.")]
+        [InlineData("My.App.Strings.de.x.resx", "defines invalid IETF language tag 'de.x'. Skip.")]
+        [InlineData("My.App.Strings.qq.resx", "defines unknown IETF language tag 'qq'. Skip.")]
+        [InlineData("My.App.Strings.fr.resx", "does not exist. Skip.")]
+        public void RejectedAlternativeFileIsSkipped(String alternative, String message)
+        {
+            Resx("My.App.Strings.resx", Text("Hello", "Hello"));
+            if (alternative != "My.App.Strings.fr.resx")
+                Resx(alternative, Text("Hello", "Hallo"));
+
+            String output = Run("My.App.Strings.resx," + alternative + " Out.cs");
+
+            Assert.Contains("WARNING: Alternative source file 0 '" + alternative + "' " + message, output);
+            Assert.DoesNotContain("USAGE:", output);
+            Assert.Contains("return \"Hello\";", Generated("Out.cs"));
+            Assert.DoesNotContain("Hallo", Generated("Out.cs"));
         }
 
         [Fact]
