@@ -258,9 +258,9 @@ namespace ResXFileClassGeneratorROS
 
                                     sw.WriteLine("");
                                     sw.WriteLine("				if(\"" + languageIetfLanguageTag + "\" == fullCulture)");
-                                    sw.WriteLine("					return " + Literal(item.Value.GetLanguageValue(i).Value) + ";");
+                                    sw.WriteLine("					return " + Literal(languageValue) + ";");
                                     sw.WriteLine("				if(baseCulture != \"\" && \"" + languageIetfLanguageTag + "\".StartsWith(baseCulture))");
-                                    sw.WriteLine("					return " + Literal(item.Value.GetLanguageValue(i).Value) + ";");
+                                    sw.WriteLine("					return " + Literal(languageValue) + ";");
                                 }
                                 sw.WriteLine("				return " + Literal(defaultValue) + ";");
                             }
