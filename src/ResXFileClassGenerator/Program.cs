@@ -70,12 +70,12 @@ namespace ResXFileClassGeneratorROS
                     targetClassName = fileNameParts[fileNameParts.Length - 1];
                 }
 
-                Boolean parseError = false;
+                Boolean parseSucceeded = false;
 
                 if (!String.IsNullOrWhiteSpace(sourceFile) && !String.IsNullOrWhiteSpace(targetFile) && !String.IsNullOrWhiteSpace(targetNamespace) && !String.IsNullOrWhiteSpace(targetClassName))
                 {
-                    parseError = true;
-                    parseError &= Parse(sourceFile, null);  // null for primary language
+                    parseSucceeded = true;
+                    parseSucceeded &= Parse(sourceFile, null);  // null for primary language
                 }
 
                 String filenameForNameValidation = Path.GetFileNameWithoutExtension(sourceFile);
@@ -116,7 +116,7 @@ namespace ResXFileClassGeneratorROS
                         }
 
                         if (File.Exists(sourceFiles[i]))
-                            parseError &= Parse(sourceFiles[i], sourceFileIetfLanguageTag);
+                            parseSucceeded &= Parse(sourceFiles[i], sourceFileIetfLanguageTag);
                     }
 
                     if (!String.IsNullOrWhiteSpace(sourceFiles[i]) && !File.Exists(sourceFiles[i]))
@@ -126,7 +126,7 @@ namespace ResXFileClassGeneratorROS
                     }
                 }
 
-                if (parseError)
+                if (parseSucceeded)
                 {
                     Generate(targetNamespace, targetClassName, targetFile);
                     return;
