@@ -155,11 +155,11 @@ namespace ResXFileClassGeneratorROS
             Console.WriteLine("           '.res' extension is replaced by '.cs' extension.");
 		}
 
-        static Boolean Parse(String sourceFile, String ieftLanguageTag)
+        static Boolean Parse(String sourceFile, String ietfLanguageTag)
         {
             try
             {
-                using (ResXResourceReaderROS rr = new ResXResourceReaderROS(sourceFile, ieftLanguageTag)) rr.Close();
+                using (ResXResourceReaderROS rr = new ResXResourceReaderROS(sourceFile, ietfLanguageTag)) rr.Close();
                 return true;
             }
             catch (Exception ex)
@@ -253,7 +253,7 @@ namespace ResXFileClassGeneratorROS
 
                                 for (Int32 i = 0; i < item.Value.CountLanguages; i++)
                                 {
-                                    String languageIetfLanguageTag =   item.Value.GetLanguageValue(i).IeftLanguageTag;
+                                    String languageIetfLanguageTag =   item.Value.GetLanguageValue(i).IetfLanguageTag;
                                     String languageValue = item.Value.GetLanguageValue(i).Value.ToString();
 
                                     sw.WriteLine("");

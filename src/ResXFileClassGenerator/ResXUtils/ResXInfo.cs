@@ -32,12 +32,12 @@ namespace System.Resources
             get { return _valueType; }
         }
 
-        public void AddLanguageValue(String ieftLanguageTag, Object value)
+        public void AddLanguageValue(String ietfLanguageTag, Object value)
         {
             if (_languageValueValues == null)
                 _languageValueValues = new List<LanguageValue>();
 
-            _languageValueValues.Add(new LanguageValue(ieftLanguageTag, value));
+            _languageValueValues.Add(new LanguageValue(ietfLanguageTag, value));
         }
 
         public LanguageValue GetLanguageValue(int index)
@@ -61,13 +61,13 @@ namespace System.Resources
 
         public class LanguageValue
         {
-            public LanguageValue(String ieftLanguageTag, Object value)
+            public LanguageValue(String ietfLanguageTag, Object value)
             {
-                IeftLanguageTag = ieftLanguageTag;
+                IetfLanguageTag = ietfLanguageTag;
                 Value = value;
             }
 
-            public string IeftLanguageTag;
+            public string IetfLanguageTag;
 
             public Object Value;
         }

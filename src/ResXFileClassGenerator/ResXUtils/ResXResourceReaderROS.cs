@@ -16,7 +16,7 @@ namespace System.Resources
 		/// <summary>Initializes a new instance of the<see cref="ResXResourceReaderROS"/> class for the specified file.</summary>
 		/// <exception cref="System.ArgumentException">On entry, <paramref name="path"/> must not be <c>NULL</c> or 
 		/// <c>empty</c> and the file specified in <paramref name="path"/> must exist.</exception>
-		public ResXResourceReaderROS(String path, String ieftLanguageTag)
+		public ResXResourceReaderROS(String path, String ietfLanguageTag)
 		{
 			if (String.IsNullOrEmpty(path)) 
 				throw new ArgumentException("Must not be null, empty or whitespace.", "path");
@@ -138,7 +138,7 @@ namespace System.Resources
 
                                 ResXInfo resXInfo = null;
 
-                                if (String.IsNullOrWhiteSpace(ieftLanguageTag))
+                                if (String.IsNullOrWhiteSpace(ietfLanguageTag))
                                 {
                                     // Set primary language
 
@@ -162,7 +162,7 @@ namespace System.Resources
                                         continue;
                                     }
 
-                                    resXInfo.AddLanguageValue(ieftLanguageTag, valueString);
+                                    resXInfo.AddLanguageValue(ietfLanguageTag, valueString);
                                 }
                             }
                         }
