@@ -8,7 +8,7 @@ namespace System.Resources
         private DataType _valueType;
         private Object _defaultValue;
 
-        private List<LanguageValue> _languageValueValues = null;
+        private List<LanguageValue> _languageValues = null;
 
         public ResXInfo(DataType valueType, Object defaultValue)
         {
@@ -20,10 +20,10 @@ namespace System.Resources
         {
             get
             {
-                if (_languageValueValues == null)
+                if (_languageValues == null)
                     return 0;
 
-                return _languageValueValues.Count;
+                return _languageValues.Count;
             }
         }
 
@@ -34,18 +34,18 @@ namespace System.Resources
 
         public void AddLanguageValue(String ietfLanguageTag, Object value)
         {
-            if (_languageValueValues == null)
-                _languageValueValues = new List<LanguageValue>();
+            if (_languageValues == null)
+                _languageValues = new List<LanguageValue>();
 
-            _languageValueValues.Add(new LanguageValue(ietfLanguageTag, value));
+            _languageValues.Add(new LanguageValue(ietfLanguageTag, value));
         }
 
         public LanguageValue GetLanguageValue(int index)
         {
-            if (index < 0 || index >= _languageValueValues.Count)
+            if (index < 0 || index >= _languageValues.Count)
                 throw new ArgumentOutOfRangeException("index");
 
-            return _languageValueValues[index];
+            return _languageValues[index];
         }
 
         public Object DefaultValue
