@@ -1,8 +1,6 @@
 using System;
-using System.Diagnostics;
 using System.Drawing;
 using System.IO;
-using System.Reflection.Emit;
 using System.Xml;
 
 namespace System.Resources
@@ -24,7 +22,6 @@ namespace System.Resources
 			if (!File.Exists(path)) 
 				throw new ArgumentException("Must exist.", "path");
 
-			String resourceName = Path.GetFileNameWithoutExtension(path);
 			try
             {
                 // Load file as an Xml document
@@ -100,7 +97,7 @@ namespace System.Resources
                                 {
                                     valueString = valueNode.InnerText.Replace("\r", "").Replace("\n", "").Replace("\t", "").Replace(" ", "");
                                     
-                                    if (valueString != null && valueString != null)
+                                    if (valueString != null)
                                     {
                                         // Convert base-64 encoded string to bitmap
                                         Byte[] valueBytes = Convert.FromBase64String(valueString);
